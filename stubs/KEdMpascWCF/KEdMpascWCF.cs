@@ -175,11 +175,6 @@ namespace KEdMpascWCF
         {
             return new DataContractSerializer(type, name, ns, knownTypes.Concat(new[] { typeof(object[]) }));
         }
-
-        public override XmlObjectSerializer CreateSerializer(Type type, System.Xml.XmlDictionaryString name, System.Xml.XmlDictionaryString ns, IList<Type> knownTypes)
-        {
-            return new DataContractSerializer(type, name, ns, knownTypes.Concat(new[] { typeof(object[]) }));
-        }
     }
 
     //las respuestas de falla de Mono no llevan RelatesTo: se arma el mensaje de falla aquí
