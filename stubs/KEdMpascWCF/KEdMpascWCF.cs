@@ -213,8 +213,9 @@ namespace KEdMpascWCF
     {
         static void Main(string[] args)
         {
+            string direccion = "net.tcp://localhost:" + args[0] + "/IKEdMpascWCF";
             ServiceHost host = new ServiceHost(typeof(KEdMpascWCF));
-            ServiceEndpoint punto = host.AddServiceEndpoint(typeof(IKEdMpascWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + args[0] + "/IKEdMpascWCF");
+            ServiceEndpoint punto = host.AddServiceEndpoint(typeof(IKEdMpascWCF), new NetTcpBinding(SecurityMode.None), direccion);
             foreach (OperationDescription operacion in punto.Contract.Operations)
             {
                 operacion.Behaviors.Remove<DataContractSerializerOperationBehavior>();
@@ -222,7 +223,7 @@ namespace KEdMpascWCF
             }
             host.Description.Behaviors.Add(new ManejadorDeFallas());
             host.Open();
-            Console.WriteLine("Escuchando en net.tcp://localhost:" + args[0] + "/IKEdMpascWCF");
+            Console.WriteLine("Escuchando en " + direccion);
             Thread.Sleep(Timeout.Infinite);
         }
     }
