@@ -135,9 +135,11 @@ namespace KEdMpascBD.Tests
             {
                 KEdMpasc appServer = Conectar(propio.Puerto);
                 propio.Terminar();
-                propio.Arrancar();
                 object datos;
                 string error;
+                //sin back end el nuevo ingreso falla y no se repite la llamada
+                Assert.Throws<COMException>(() => appServer.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
+                propio.Arrancar();
                 Assert.Equal(0, appServer.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
                 Assert.Equal(new object[] { "ana", "SELECT 1" }, datos);
             }

@@ -27,7 +27,8 @@ namespace KEdMpascBD
         {
             Set_Appserver(g_valueA, g_valueB);
 
-            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            //ProgramLogin deja p_data_out = 0 cuando el ingreso no llegó al back end
+            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
