@@ -40,8 +40,7 @@ namespace KEdMpascBD
         {
             g_valueA = valueA; //guarda los datos de login
             g_valueB = valueB; //guarda los datos de login
-            ServiceWrapper<ServiceReference.IKEdMpascWCF> service_channel_factory = new ServiceWrapper<ServiceReference.IKEdMpascWCF>(valueA, valueB);
-            com = service_channel_factory.Channel;
+            com = new ServiceWrapper<ServiceReference.IKEdMpascWCF>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
@@ -406,8 +405,7 @@ namespace KEdMpascBD
             try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                int mesnsajes =  this.com.GenerarRMT(_pDataIN);
-                return mesnsajes;
+                return this.com.GenerarRMT(_pDataIN);
             }
             catch (FaultException e) //cuando hay un error de lógica
             {
