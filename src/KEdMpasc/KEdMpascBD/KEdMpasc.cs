@@ -457,9 +457,9 @@ namespace KEdMpascBD
             {
                 object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int _mesnsajes = this.com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int _return = this.com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT; // saca la info que retorna el metodo
-                return _mesnsajes;
+                return _return;
             }
             catch (FaultException e) //cuando hay un error de lógica
             {
@@ -470,18 +470,18 @@ namespace KEdMpascBD
                 InicializaServer();
                 object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;//guarda el valor del metodo
-                int _mesnsajes = this.com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int _return = this.com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT; // saca la info que retorna el metodo
-                return _mesnsajes;
+                return _return;
             }
             catch (TimeoutException) //cuando se rompe la conexion
             {
                 InicializaServer();
                 object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;//guarda el valor del metodo
-                int _mesnsajes = this.com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int _return = this.com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT; // saca la info que retorna el metodo
-                return _mesnsajes;
+                return _return;
             }
             catch (Exception ex)
             {
